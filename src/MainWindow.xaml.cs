@@ -133,7 +133,7 @@ namespace TitloviDownloader
 
             if (!string.IsNullOrEmpty(defaultLang))
             {
-                cmbJezici.SelectedValue = defaultLang;
+                OdaberiJezik(cmbJezici, defaultLang);
             }
 
             // Only "WebBased" and "Classic" build the Titlovi columns. Any other Style value
@@ -162,9 +162,25 @@ namespace TitloviDownloader
             }
 
             populate.DgvResultsPodnapisi = dgvResultsPodnapisi;
-            cmbJeziciPodnapisi.SelectedValue = defaultLang;
+            OdaberiJezik(cmbJeziciPodnapisi, defaultLang);
 
             populate.PopulatePodnapisiGrid();
+        }
+
+        /// <summary>
+        /// DefaultSearchLanguage holds the short code that is the Tag of the language items, while
+        /// the searches read the visible name through SelectedValue. A code no item has leaves the
+        /// selection as it is.
+        /// </summary>
+        private static void OdaberiJezik(ComboBox jezici, string kod)
+        {
+            foreach (ComboBoxItem jezik in jezici.Items)
+            {
+                if ((string)jezik.Tag == kod)
+                {
+                    jezici.SelectedItem = jezik;
+                }
+            }
         }
 
         /// <summary>
@@ -370,8 +386,8 @@ namespace TitloviDownloader
                         itemi.AddSearchItem(txtImeFilma.Text);
                         pretraga.SearchQuery = txtImeFilma.Text;
                         // cmbJezici uses SelectedValuePath="Content", so this is the visible
-                        // language name, for example "Hrvatski". DefaultSearchLanguage in the
-                        // settings must match one of these names to preselect it.
+                        // language name, for example "Hrvatski". DefaultSearchLanguage holds the
+                        // item's Tag code instead, which OnLoad preselects by.
                         pretraga.SelectedLanguage = cmbJezici.SelectedValue.ToString();
                         thrSearch = new System.Threading.Thread(pretraga.dohvatiTitlovePoNaslovu);
 
@@ -419,6 +435,8 @@ namespace TitloviDownloader
             xmlPostavke.WindowLeft = this.Left;
             xmlPostavke.WindowState = this.WindowState;
             xmlPostavke.SaveWindowSettings();
+            // Column widths and order dragged in the grids are kept in memory until now.
+            clsGridSettings.Instanca.SaveSettings();
         }
 
         private void btnDownload_Click(object sender, RoutedEventArgs e)
@@ -952,6 +970,12 @@ namespace TitloviDownloader
         {
             if (tabTitlovi.IsSelected)
             {
+                // New results empty the selection before their first row is selected.
+                if (lstView.SelectedItem == null)
+                {
+                    return;
+                }
+
                 // The Titlovi poster is keyed by imdbId, while the Podnapisi one below is keyed by
                 // MovieId.
                 string image = (lstView.SelectedItem as DataRowView).Row["imdbId"].ToString();
@@ -974,6 +998,11 @@ namespace TitloviDownloader
                 {
                     poster = clsPodnapisiPoster.Instanca;
                     poster.MainWindow = this;
+                }
+
+                if (lstViewPodnapisi.SelectedItem == null)
+                {
+                    return;
                 }
 
                 string image = (lstViewPodnapisi.SelectedItem as DataRowView).Row["MovieId"].ToString();

@@ -77,7 +77,7 @@ namespace TitloviDownloader
                 GridViewColumnHeader gvch = thumb.TemplatedParent as GridViewColumnHeader;
                 SortableGridViewColumn sgvch = gvch.Column as SortableGridViewColumn;
                 //Shranimo sirinu nakon svakog draggiranja
-                SpremiSirinuStupaca(sgvch.GetColumnName(), sgvch.Width);
+                SpremiSirinuStupaca(sgvch.ColumnName, sgvch.Width);
             }
             catch (Exception)
             {
@@ -103,9 +103,9 @@ namespace TitloviDownloader
 
                     // Indexes are renumbered from 0 in the current visual order, so after a
                     // reorder the saved Index values always run 0, 1, 2 and so on.
-                    sgvc.SetColumnIndex(i);
+                    sgvc.ColumnIndex = i;
                     i++;
-                    SpremiRasporedStupaca(sgvc.GetColumnName(), sgvc.GetColumnIndex(), doc);
+                    SpremiRasporedStupaca(sgvc.ColumnName, sgvc.ColumnIndex, doc);
                 }
             }
             catch (Exception) { }
@@ -468,9 +468,9 @@ namespace TitloviDownloader
                 // header text.
                 string prevodImena = this.FindResource(imeStupca) as string;
 
-                column.SetColumnName(imeStupca);
+                column.ColumnName = imeStupca;
                 column.Header = prevodImena;
-                column.SetColumnIndex(brojStupca);
+                column.ColumnIndex = brojStupca;
                 column.CellTemplate = this.FindResource("IDCellTemplate") as DataTemplate;
                 // The width comes from the settings file and is parsed with the current culture. A
                 // value that fails to parse stops the window from being built.
@@ -482,9 +482,9 @@ namespace TitloviDownloader
             {
                 string prevodImena = this.FindResource(imeStupca) as string;
 
-                column.SetColumnName(imeStupca);
+                column.ColumnName = imeStupca;
                 column.Header = prevodImena;
-                column.SetColumnIndex(brojStupca);
+                column.ColumnIndex = brojStupca;
                 column.CellTemplate = this.FindResource("IDOcjenaTemplate") as DataTemplate;
                 column.Width = Double.Parse(sirinaStupca);
                 column.SortPropertyName = kategorijaStupca;
@@ -494,9 +494,9 @@ namespace TitloviDownloader
             {
                 string prevodImena = this.FindResource(imeStupca) as string;
 
-                column.SetColumnName(imeStupca);
+                column.ColumnName = imeStupca;
                 column.Header = prevodImena;
-                column.SetColumnIndex(brojStupca);
+                column.ColumnIndex = brojStupca;
                 column.DisplayMemberBinding = new Binding(kategorijaStupca);
                 column.Width = Double.Parse(sirinaStupca);
                 column.SortPropertyName = kategorijaStupca;

@@ -56,12 +56,16 @@ namespace TitloviDownloader
         }
 
         /// <summary>
-        /// The file is read here, on first access to Instanca; if it is missing or malformed the
-        /// exception escapes the static initializer and surfaces as a TypeInitializationException
-        /// on every later access.
+        /// The file is read here, on first access to Instanca, after the default layout is written
+        /// when there is no file yet; if it is malformed the exception escapes the static
+        /// initializer and surfaces as a TypeInitializationException on every later access.
         /// </summary>
         private clsGridSettings()
         {            
+            if (!File.Exists(configFile))
+            {
+                CreateConfigFile();
+            }
             _postavke = DeserializeFromXML(configFile);
         }
 

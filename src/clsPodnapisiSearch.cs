@@ -105,16 +105,15 @@ namespace TitloviDownloader
         delegate void Results(Collection<clsSub> _subtitles, string resultNumber);
         
         /// <summary>
-        /// StartStopWait is a toggle, so the waits must pair up: start at the top, then stop either
-        /// in the inner catch or at the very end. A FormatException returns early with no second
-        /// toggle.
+        /// StartStopWait is a toggle, so the waits must pair up: start at the top, stop at the very
+        /// end, also after a reported failure.
         /// </summary>
         public void CreateSearchUrl()
         {
             _glavnaForma.Dispatcher.Invoke(new SearchInProgress(PretragaUTijeku), new object[] { });
             try
             {
-                if(_searchType == PodnapisiPlugin.SearchType.Movies)
+                if(_searchType == PodnapisiPlugin.SearchType.Movie)
                 {
                     if(!string.IsNullOrEmpty(_release) && !string.IsNullOrEmpty(_year))
                     {
@@ -135,7 +134,7 @@ namespace TitloviDownloader
                         _url = clsPodnapisiUrl.GetPodnapisiUrl(_movieName, _language, _searchType);
                     }
                 }
-                else if(_searchType == PodnapisiPlugin.SearchType.Series)
+                else if(_searchType == PodnapisiPlugin.SearchType.TVSeries)
                 {
                     _url = clsPodnapisiUrl.GetSeriesUrl(_movieName, _language, _year, _season, _episode, _release, _seasonPack, _searchType);
                 }
@@ -147,9 +146,6 @@ namespace TitloviDownloader
                 }
                 catch (Exception exception1)
                 {
-                    // This toggles the wait indicator off. The unconditional toggle at the end of
-                    // the method then runs a third time.
-                    _glavnaForma.Dispatcher.Invoke(new SearchInProgress(PretragaUTijeku), new object[] { });
                     _glavnaForma.Dispatcher.Invoke(new ShowMessages(PrikaziPoruku), new object[] { exception1.ToString() });
                 }
                 _glavnaForma.Dispatcher.Invoke(new Results(QueryResults), new object[] { _subtitles, _results.ToString() });
@@ -157,7 +153,6 @@ namespace TitloviDownloader
             catch (FormatException exception)
             {
                 _glavnaForma.Dispatcher.Invoke(new ShowMessages(PrikaziPoruku), new object[] { exception.ToString() });
-                return;
             }
             _glavnaForma.Dispatcher.Invoke(new SearchInProgress(PretragaUTijeku), new object[] { });
         }

@@ -10,7 +10,6 @@ using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using TitloviDownloader.Interfaces;
 using TitloviDownloader.XmlSerialize;
-using TitloviDownloader.XmlSerialize.GridSettings;
 
 namespace TitloviDownloader
 {

@@ -130,8 +130,8 @@ namespace TitloviDownloader
         }
 
         /// <summary>
-        /// The first write creates the file with one item. The list stays unloaded, so the next
-        /// Lista read picks it up from disk.
+        /// The first write creates the file with one item. The list is unloaded, also when it
+        /// still holds a deleted history, so the next Lista read picks it up from disk.
         /// </summary>
         private void kreirajNoviFile(string searchQuery)
         {
@@ -145,6 +145,8 @@ namespace TitloviDownloader
             textWriter.WriteEndElement();
             textWriter.WriteEndDocument();
             textWriter.Close();
+
+            _lista = null;
         }
     }
 }

@@ -6,5 +6,13 @@ namespace TitloviDownloader
     public class clsUpitiPretrage
     {
         public string searchItem { get; set; }
+
+        /// <summary>
+        /// The search boxes offer and match the entries by this text.
+        /// </summary>
+        public override string ToString()
+        {
+            return searchItem;
+        }
     }
 }

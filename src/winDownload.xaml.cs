@@ -21,6 +21,14 @@ namespace TitloviDownloader
         
         private String fileName;
         private String _fileSize;
+
+        /// <summary>
+        /// Set by MainWindowStyle1, the older window, which downloads the file itself and hands on
+        /// its bytes, its link and the response headers.
+        /// </summary>
+        public byte[] downloadedData;
+        public string vrijednost;
+        public System.Net.WebHeaderCollection collect;
         public static ResourceManager resursi = new ResourceManager("TitloviDownloader.Properties.Resources",
         typeof(App).Assembly);
 

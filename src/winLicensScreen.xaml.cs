@@ -24,12 +24,12 @@ namespace TitloviDownloader
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // The main window opens either way. Only a ticked box records FirstRun as No and saves
-            // the settings.
+            // The main window opens either way. Only a ticked box records the licence as accepted
+            // (License No) and saves the settings, so the screen is not shown at the next start.
             if (chkUvjeti.IsChecked == true)
             {
-                TitloviDownloader.Properties.Settings.Default.FirstRun = "No";
-                TitloviDownloader.Properties.Settings.Default.Save();
+                xmlPostavke.License = "No";
+                xmlPostavke.SaveSettings();
 
                 MainWindow main = new MainWindow();
                 main.Show();
