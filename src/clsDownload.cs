@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Resources;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using TitloviDownloader.Interfaces;
@@ -32,8 +31,6 @@ namespace TitloviDownloader
         private string _vrijednost;
         private string _downloadAction;
         private string _defaultDownloadFolder;
-
-        public static ResourceManager resursi = new ResourceManager("TitloviDownloader.Properties.Resources", typeof(App).Assembly);
 
         private class Nested
         {
@@ -245,7 +242,7 @@ namespace TitloviDownloader
 
         private void PrikaziGresku(string exception)
         {
-            winMessageBox.Show(resursi.GetString("notificationName"), resursi.GetString("obavijest4"), exception, clsMessageBoxButtons.OK, clsMessageBoxImage.Error);
+            winMessageBox.Show(MainWindow.resursi.GetString("notificationName"), MainWindow.resursi.GetString("obavijest4"), exception, clsMessageBoxButtons.OK, clsMessageBoxImage.Error);
         }
     }
 }
