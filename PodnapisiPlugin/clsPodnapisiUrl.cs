@@ -32,11 +32,11 @@ namespace PodnapisiPlugin
         }
 
         /// <summary>
-        /// A season pack asks for the whole season, so its episode is left out.
+        /// A season pack asks for the season's packs, which podnapisi.net lists as episode "0".
         /// </summary>
         public static string GetSeriesUrl(string name, string language, string year, string season, string episode, string release, bool seasonPack, SearchType type)
         {
-            return Adresa(name, language, year, release, season, seasonPack ? null : episode, type);
+            return Adresa(name, language, year, release, season, seasonPack ? "0" : episode, type);
         }
 
         private static string Adresa(string name, string language, string year, string release, string season, string episode, SearchType type)

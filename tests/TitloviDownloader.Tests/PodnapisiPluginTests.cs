@@ -32,7 +32,7 @@ namespace TitloviDownloader.Tests
         {
             Assert.Equal(Search + "&sK=Lost&sJ=2&sTS=1&sTE=3&sT=1",
                 clsPodnapisiUrl.GetSeriesUrl("Lost", "2", "", "1", "3", "", false, SearchType.TVSeries));
-            Assert.Equal(Search + "&sK=Lost&sJ=2&sY=2004&sR=HDTV&sTS=1&sT=1",
+            Assert.Equal(Search + "&sK=Lost&sJ=2&sY=2004&sR=HDTV&sTS=1&sTE=0&sT=1",
                 clsPodnapisiUrl.GetSeriesUrl("Lost", "2", "2004", "1", "0", "HDTV", true, SearchType.TVSeries));
         }
 
