@@ -99,6 +99,7 @@ namespace TitloviDownloader.Tests
                     string stranica = stranice[int.Parse(context.Request.Url.Segments[2])];
                     byte[] tijelo = Encoding.UTF8.GetBytes(stranica);
                     context.Response.ContentType = "text/html; charset=utf-8";
+                    context.Response.ContentLength64 = tijelo.Length;
                     context.Response.OutputStream.Write(tijelo, 0, tijelo.Length);
                     context.Response.Close();
                 }
