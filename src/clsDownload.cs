@@ -219,6 +219,8 @@ namespace TitloviDownloader
 
         private void UpdateProgress(long BytesRead, long TotalBytes)
         {
+            // Without a content length there is no percentage to show.
+            if (TotalBytes <= 0) return;
             int percentProgress = Convert.ToInt32((BytesRead * 100) / TotalBytes);
             PrikaziNapredak(percentProgress, "Downloaded: " + percentProgress + "%");
         }

@@ -54,14 +54,14 @@ namespace TitloviDownloader
         }
 
         /// <summary>
-        /// FileName must contain a dot: LastIndexOf returning -1 would make Substring throw. The
-        /// icon falls back to shell32.dll when there is no association.
+        /// A FileName with no dot has an empty extension. The icon falls back to shell32.dll when
+        /// there is no association.
         /// </summary>
         public void loadData()
         {
             string app = string.Empty;
             int i = fileName.LastIndexOf('.');
-            string fileExtension = fileName.Substring(i);
+            string fileExtension = i >= 0 ? fileName.Substring(i) : string.Empty;
             
             try
             {
@@ -138,9 +138,9 @@ namespace TitloviDownloader
             {
                 if (thrDownload != null)
                 {
-                    // Only Running is treated as busy; a thread in any other state, such as
-                    // WaitSleepJoin, does not block a new download.
-                    if (thrDownload.ThreadState == ThreadState.Running)
+                    // A thread that is still alive is busy, also while it waits on the network; as a
+                    // background thread its state is never exactly Running.
+                    if (thrDownload.IsAlive)
                     {
                         winMessageBox.Show("Download in progress",
                             "A download is already running.\nPlease wait for its completion before starting a new one.",
@@ -226,20 +226,26 @@ namespace TitloviDownloader
             if (regkey1 == null) return string.Empty;
 
             string strValue = regkey1.GetValue("").ToString();
+            // Each key is closed as soon as the next one is open.
+            regkey1.Close();
 
             RegistryKey regkey2 = Registry.ClassesRoot.OpenSubKey(strValue);
             if (regkey2 == null) return string.Empty;
 
             RegistryKey regkey3 = regkey2.OpenSubKey("shell");
+            regkey2.Close();
             if (regkey3 == null) return string.Empty;
 
             RegistryKey regkey4 = regkey3.OpenSubKey("open");
+            regkey3.Close();
             if (regkey4 == null) return string.Empty;
 
             RegistryKey regkey5 = regkey4.OpenSubKey("command");
+            regkey4.Close();
             if (regkey5 == null) return string.Empty;
 
             string path = regkey5.GetValue("").ToString();
+            regkey5.Close();
 
             string exePath;
             if (path.StartsWith("\""))
@@ -255,15 +261,17 @@ namespace TitloviDownloader
         } 
 
         /// <summary>
-        /// The icon is turned into PNG in memory because WPF cannot use a GDI Icon directly. The
-        /// stream is rewound before it is handed over.
+        /// The icon is turned into PNG in memory because WPF cannot use a GDI Icon directly, and
+        /// is then freed with its bitmap. The stream is rewound before it is handed over.
         /// </summary>
         private static ImageSource dohvatiIkonu(string path)
         {
-            Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(path);
-            Bitmap icn = icon.ToBitmap();
             System.IO.MemoryStream memstream = new System.IO.MemoryStream();
-            icn.Save(memstream, System.Drawing.Imaging.ImageFormat.Png);
+            using (Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(path))
+            using (Bitmap icn = icon.ToBitmap())
+            {
+                icn.Save(memstream, System.Drawing.Imaging.ImageFormat.Png);
+            }
 
             BitmapImage bitmapImage = new BitmapImage();
             bitmapImage.BeginInit();

@@ -187,6 +187,8 @@ namespace TitloviDownloader
             Thread.CurrentThread.IsBackground = true;
             zastavice[brojFilea] = 0; 
             byte[] DownloadedData = new byte[0];
+            // Set only when the whole file was read; a failed or cancelled download saves nothing.
+            bool preuzeto = false;
 
             using (WebClient Client = new WebClient())
             {
@@ -203,6 +205,9 @@ namespace TitloviDownloader
                     uri_potvrdjen = httpWebResponse2.ResponseUri.ToString();
 
                     HttpWebRequest httpWebRequest3 = (HttpWebRequest)WebRequest.Create(httpWebResponse2.ResponseUri);
+                    // Closed before the second request, so downloads from one host do not use up
+                    // its connections.
+                    httpWebResponse2.Close();
                     httpWebResponse3 = (HttpWebResponse)httpWebRequest3.GetResponse();
 
                     long TotalBytes = httpWebResponse3.ContentLength;
@@ -233,28 +238,36 @@ namespace TitloviDownloader
                         
                     }
                     DownloadedData = ms.ToArray();
+                    preuzeto = true;
 
                 }
-                catch (Exception)
+                catch (ThreadAbortException)
                 {
-                    
+                    // Cancelled by the user, who was already told.
+                }
+                catch (Exception ex)
+                {
+                    System.Windows.Forms.MessageBox.Show(resursi.GetString("obavijest4") + "\n\n" + ex.ToString(), resursi.GetString("notificationName"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
                 
                 finally
                 {
                     try
                     {
-                        httpWebResponse3.Close();
-                        httpWebResponse2.Close();
-                        s_HTT_RESPONS.Close();
-                        ms.Close();
-                        saveFile(uri_potvrdjen,DownloadedData);                                     
-                        zastavice[brojFilea] = 1;
-                        finalizeDownload();
-
+                        if (httpWebResponse3 != null) httpWebResponse3.Close();
+                        if (httpWebResponse2 != null) httpWebResponse2.Close();
+                        if (s_HTT_RESPONS != null) s_HTT_RESPONS.Close();
+                        if (ms != null) ms.Close();
+                        if (preuzeto) saveFile(uri_potvrdjen,DownloadedData);                                     
                     }
-                    catch (Exception)                    
-                    { }
+                    catch (Exception ex)                    
+                    {
+                        System.Windows.Forms.MessageBox.Show(resursi.GetString("obavijest4") + "\n\n" + ex.ToString(), resursi.GetString("notificationName"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    }
+                    // The file is done, also when it failed, so the OK button comes on once all
+                    // of them are.
+                    zastavice[brojFilea] = 1;
+                    finalizeDownload();
                 }
                
             }
@@ -283,6 +296,8 @@ namespace TitloviDownloader
         private delegate void UpdateProgessCallback(long BytesRead, long TotalBytes, int brojFilea);
         private void UpdateProgress(long BytesRead, long TotalBytes, int brojFilea)
         {
+            // Without a content length there is no percentage to show.
+            if (TotalBytes <= 0) return;
             switch (brojFilea)
             {
                 case 0:
@@ -316,13 +331,14 @@ namespace TitloviDownloader
 
         public void saveFile(String fileName, Byte[] downloadedData)
         {          
-            fileName = fileName.Substring(39);
+            // Only the name part is kept, so the file stays inside the download folder.
+            fileName = Path.GetFileName(fileName.Substring(39));
             try
             {
-                FileStream s_File = new FileStream(path +"\\"+ fileName, System.IO.FileMode.Create);
-
-                s_File.Write(downloadedData, 0, downloadedData.Length);
-                s_File.Close();
+                using (FileStream s_File = new FileStream(path +"\\"+ fileName, System.IO.FileMode.Create))
+                {
+                    s_File.Write(downloadedData, 0, downloadedData.Length);
+                }
             }
             catch (Exception)
             {
@@ -336,10 +352,11 @@ namespace TitloviDownloader
             string contentType = string.Empty;
 
             contentType = collect.Get("Content-Type");
-            fileName = fileName.Substring(39);
+            // The same name as saveFile writes, which Cancel deletes.
+            fileName = Path.GetFileName(fileName.Substring(39));
 
             int pos = fileName.LastIndexOf('.');
-            string exstension = fileName.Substring(pos);
+            string exstension = pos >= 0 ? fileName.Substring(pos) : string.Empty;
 
             switch (brojFilea)
             {
@@ -420,18 +437,24 @@ namespace TitloviDownloader
 
             // AcroExch.Document.7
             string key1 = key.GetValue("").ToString();
+            // Each key is closed as soon as the next one is open.
+            key.Close();
             RegistryKey key2 = Registry.ClassesRoot.OpenSubKey(key1);
             if (key2 == null) { return string.Empty; }
 
             RegistryKey key3 = key2.OpenSubKey("shell");
+            key2.Close();
             if (key3 == null) { return string.Empty; }
             RegistryKey key4 = key3.OpenSubKey("open");
+            key3.Close();
             if (key4 == null) { return string.Empty; }
             RegistryKey key5 = key4.OpenSubKey("command");
+            key4.Close();
             if (key5 == null) { return string.Empty; }
 
             // "C:\\Program Files (x86)\\Adobe\\Reader 11.0\\Reader\\AcroRd32.exe" "%1"
             string command = key5.GetValue("").ToString();
+            key5.Close();
             // "C:\\Program Files (x86)\\Adobe\\Reader 11.0\\Reader\\AcroRd32.exe"
             string exePath;
             if (command.StartsWith("\""))
@@ -447,10 +470,13 @@ namespace TitloviDownloader
         }
         private static System.Windows.Media.ImageSource dohvatiIkonu(string path)
         {
-            Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(path);
-            Bitmap image = icon.ToBitmap();
             MemoryStream s = new MemoryStream();
-            image.Save(s, ImageFormat.Png);
+            // The icon and bitmap are only needed to write the PNG, then their handles are freed.
+            using (Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(path))
+            using (Bitmap image = icon.ToBitmap())
+            {
+                image.Save(s, ImageFormat.Png);
+            }
 
             BitmapImage ik = new BitmapImage();
             ik.BeginInit();
