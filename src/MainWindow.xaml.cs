@@ -356,8 +356,8 @@ namespace TitloviDownloader
                 return;
             }
 
-            // A search runs only while the Year box is empty. With a year entered, the click does
-            // nothing.
+            // A search runs only while the Year box is empty. With a year entered, the user is
+            // told that the search is by title only.
             if (txtGodina.Text == string.Empty)
             {
                 if (pretraga == null)
@@ -417,6 +417,10 @@ namespace TitloviDownloader
                 {
                     txtImeFilma.BorderBrush = new SolidColorBrush(Colors.Red);
                 }
+            }
+            else
+            {
+                winMessageBox.Show(resursi.GetString("notificationName"), resursi.GetString("obavijest2"), clsMessageBoxButtons.OK, clsMessageBoxImage.Information);
             }
         }
 
@@ -493,11 +497,12 @@ namespace TitloviDownloader
                 string HttpLink = "http://www.podnapisi.net" + clsPodnapisiScrape.ScrapeHTML(browserLink);
                 vrijednost[0] = HttpLink;
                 vrijednost[1] = browserLink;
-                downloadTitla.Vrijednost = vrijednost[0];
 
                 try
                 {
-                    if (thrDownload != null && thrDownload.ThreadState == System.Threading.ThreadState.Running)
+                    // A download thread that is still alive, also while it waits on the network,
+                    // blocks a new one, and the link it downloads is left as it is.
+                    if (thrDownload != null && thrDownload.IsAlive)
                     {
                         winMessageBox.Show("Download in progress",
                             "A download is already running.\nPlease wait for its completion before starting a new one.",
@@ -505,6 +510,7 @@ namespace TitloviDownloader
                     }
                     else
                     {
+                        downloadTitla.Vrijednost = vrijednost[0];
                         thrDownload = new Thread(downloadTitla.GetSubInfo);
                         // The thread receives the vrijednost field itself, the same array every
                         // download click refills.
@@ -531,11 +537,10 @@ namespace TitloviDownloader
             {
                 vrijednost[0] = (lstView.SelectedItem as DataRowView).Row["Download"].ToString();
                 vrijednost[1] = (lstView.SelectedItem as DataRowView).Row["DownloadBrowser"].ToString();
-                downloadTitla.Vrijednost = vrijednost[0];
 
                 try
                 {
-                    if (thrDownload != null && thrDownload.ThreadState == System.Threading.ThreadState.Running)
+                    if (thrDownload != null && thrDownload.IsAlive)
                     {
                         winMessageBox.Show("Download in progress",
                             "A download is already running.\nPlease wait for its completion before starting a new one.",
@@ -543,6 +548,7 @@ namespace TitloviDownloader
                     }
                     else
                     {
+                        downloadTitla.Vrijednost = vrijednost[0];
                         lblProgress.Content = "Download Starting";
                         thrDownload = new Thread(downloadTitla.GetSubInfo);
                         thrDownload.Start(vrijednost);
@@ -743,17 +749,18 @@ namespace TitloviDownloader
                     _listaTrailera.Add(trailerClass);
                 }
 
-                // The viewer is only prepared when a URL was found. The button stays disabled and
-                // trailerRunning stays true until something resets them through TrailerRunning.
+                // The viewer is only opened when a URL was found; setting VideoUrl shows it. The
+                // button is disabled and trailerRunning set before that, so the viewer, when it
+                // closes, also after a player error, resets them through TrailerRunning.
                 if (vrijednost[0] != null)
                 {
                     winVideoViewer winVideo = new winVideoViewer();
                     winVideo.Owner = this;
                     winVideo.MovieName = vrijednost[1];
                     winVideo.Year = vrijednost[2];
-                    winVideo.VideoUrl = vrijednost[0];
                     btnTrailer.IsEnabled = false;
                     trailerRunning = true;
+                    winVideo.VideoUrl = vrijednost[0];
                 }
             }
         }

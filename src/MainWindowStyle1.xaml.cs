@@ -269,13 +269,14 @@ namespace TitloviDownloader
             string configSetingsPath = AppDomain.CurrentDomain.BaseDirectory + "TitloviSettings.xml";
 
             XmlDocument doc = new XmlDocument();
-            doc.Load(configSetingsPath);
 
             string[] orderOfResult = new string[10];
             string[] orderForSort = new string[10];
 
+            // Without a settings file the window is built with no columns instead of throwing.
             if (File.Exists(configSetingsPath))
             {
+                doc.Load(configSetingsPath);
                 //Kolone
                 string ColumnLanuguage0Index = string.Empty;
                 string ColumnTitle1Index = string.Empty;
@@ -439,10 +440,10 @@ namespace TitloviDownloader
             string configSetingsPath = AppDomain.CurrentDomain.BaseDirectory + "TitloviSettings.xml";
 
             XmlDocument doc = new XmlDocument();
-            doc.Load(configSetingsPath);
 
             if (File.Exists(configSetingsPath))
             {
+                doc.Load(configSetingsPath);
                 string defaultLanguage = string.Empty;
                 foreach (XmlNode node in doc.SelectNodes("/Settings"))
                 {
@@ -773,13 +774,12 @@ namespace TitloviDownloader
 
                     if (itemStories.Element("cd") != null)
                     {
-                        // BrojCD is an int column, so assigning "NaN" throws. Like any failing
-                        // field, this drops into the catch below.
                         row["BrojCD"] = itemStories.Element("cd").Value;
                     }
                     else
                     {
-                        row["BrojCD"] = "NaN";
+                        // BrojCD is an int column, so a missing CD count leaves the cell empty.
+                        row["BrojCD"] = DBNull.Value;
                     }
 
                     //Ovo uključuje dohvaćanje season i episode podataka
@@ -822,10 +822,10 @@ namespace TitloviDownloader
                 }
                 catch (Exception ex)
                 {
-                    // One bad subtitle shows its exception and returns before the table is bound,
-                    // so none of the results are listed.
+                    // One bad subtitle shows its exception and is left out; the others are
+                    // listed, and the reader and response are closed below.
                     MessageBox.Show(ex.ToString());
-                    return;
+                    continue;
                 }
             }
 
@@ -894,13 +894,12 @@ namespace TitloviDownloader
 
         private void btnDownloadHTTP_Click(object sender, RoutedEventArgs e)
         {
-            DataRowView vrijednostLinka = lstView.SelectedItem as DataRowView;
-
-            vrijednost = vrijednostLinka.Row["Download"].ToString();
             try
             {
                 // Only one download thread may run at a time. downloadedData, collect and
-                // vrijednost are shared fields that a second thread would overwrite.
+                // vrijednost are shared fields that a second thread would overwrite, so the
+                // link is read only once no download is running. With no row selected the
+                // catch reports the error.
                 if (thrDownload != null && thrDownload.IsAlive)
                 {
                     System.Windows.Forms.MessageBox.Show("A download is already running.\nPlease wait for its completion before starting a new one.",
@@ -908,6 +907,9 @@ namespace TitloviDownloader
                 }
                 else
                 {
+                    DataRowView vrijednostLinka = lstView.SelectedItem as DataRowView;
+
+                    vrijednost = vrijednostLinka.Row["Download"].ToString();
                     lblProgress.Content = "Download Starting";
                     thrDownload = new Thread(new ParameterizedThreadStart(downloadData));
                     thrDownload.Start(vrijednost);
@@ -1000,7 +1002,8 @@ namespace TitloviDownloader
 
             private void PostDownload() 
             { 
-                lblProgress.Content = "Download complete.";
+                // After a failure downloadedData is empty, and the error was already shown.
+                lblProgress.Content = downloadedData != null && downloadedData.Length != 0 ? "Download complete." : "Download failed.";
                 pbDownload.Value = 0;
 
                 // An empty DefaultDownloadAction means the user picks in the winDownload dialog.
@@ -1058,7 +1061,8 @@ namespace TitloviDownloader
             private void UpdateProgress(long BytesRead, long TotalBytes)
             {
                 // Integer division gives a whole percent. For example, 512 bytes of 2048 gives
-                // 51200 / 2048 = 25.
+                // 51200 / 2048 = 25. Without a content length there is no percentage to show.
+                if (TotalBytes <= 0) return;
                 PercentProgress = Convert.ToInt32((BytesRead * 100) / TotalBytes);
                 pbDownload.Value = PercentProgress;
                 lblProgress.Content = "Downloaded: " + PercentProgress + "%";
@@ -1170,6 +1174,10 @@ namespace TitloviDownloader
                 if (odabraniImdbId != imdbId && imdbId != "")
                 {
                     odabraniImdbId = imdbId;
+                    // The previous movie's posters and link are dropped, so a failed lookup shows
+                    // the placeholder.
+                    URLpostera = null;
+                    tmdbMovieUrl = string.Empty;
 
                     getTmdbUrl(imdbId);
 
@@ -1314,9 +1322,8 @@ namespace TitloviDownloader
             {
                 int odabraniPoster;
                 Random random = new Random();
-                // Random.Next excludes its upper bound. With 3 posters this picks 0 or 1. With 1
-                // poster, Next(0, 0) returns 0.
-                odabraniPoster = random.Next(0, brojPostera - 1);
+                // Random.Next excludes its upper bound. With 3 posters this picks 0, 1 or 2.
+                odabraniPoster = random.Next(0, brojPostera);
 
                 try
                 {
