@@ -125,16 +125,6 @@ namespace TitloviDownloader
 
             if (!changed) return;
 
-            try
-            {
-                // WPF allows this metadata override only once per type, so any later call throws.
-                // The empty catch lets repeated language switches continue.
-                FrameworkElement.LanguageProperty.OverrideMetadata(
-                    typeof(FrameworkElement),
-                    new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
-            }
-            catch { }
-
             // An empty string still gets past the guards above, but it never constructs a
             // CultureInfo. An unknown culture name throws here.
             if (!string.IsNullOrEmpty(culture))
@@ -143,6 +133,17 @@ namespace TitloviDownloader
                 Thread.CurrentThread.CurrentCulture = ci;
                 Thread.CurrentThread.CurrentUICulture = ci;
             }
+
+            try
+            {
+                // WPF allows this metadata override only once per type, so any later call throws.
+                // The empty catch lets repeated language switches continue. It runs after the
+                // culture is set, so the elements' default language is the new one.
+                FrameworkElement.LanguageProperty.OverrideMetadata(
+                    typeof(FrameworkElement),
+                    new FrameworkPropertyMetadata(XmlLanguage.GetLanguage(CultureInfo.CurrentCulture.IetfLanguageTag)));
+            }
+            catch { }
 
             if (closeAllWindowsReloadMain)
             {

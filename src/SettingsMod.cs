@@ -274,8 +274,8 @@ namespace TitloviDownloader
 
             // This is the window's own CurrentCulture, filled by cmbLanguages_SelectionChanged
             // when load() selects the saved interface language, not the CultureInfo.CurrentCulture
-            // read on the line above.
-            string culture = CurrentCulture.IetfLanguageTag;
+            // read on the line above. When no item matched, the current UI culture is used.
+            string culture = (CurrentCulture ?? CultureInfo.CurrentUICulture).IetfLanguageTag;
 
             foreach (ComboBoxItem cbi in cmbLanguages.Items)
             {

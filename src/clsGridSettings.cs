@@ -201,10 +201,12 @@ namespace TitloviDownloader
         private clsPostavke DeserializeFromXML(String path)
         {            
             XmlSerializer deserializer=new XmlSerializer(typeof(clsPostavke));
-            TextReader tr=new StreamReader(path);
-            clsPostavke post=(clsPostavke)deserializer.Deserialize(tr);
-            tr.Close();
-            return post;            
+            // Closed also when the XML is malformed, so the file is not left locked.
+            using (TextReader tr=new StreamReader(path))
+            {
+                clsPostavke post=(clsPostavke)deserializer.Deserialize(tr);
+                return post;
+            }
         }
 
         /// <summary>

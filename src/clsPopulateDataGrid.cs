@@ -625,9 +625,10 @@ namespace TitloviDownloader
                     { titlovirow["Release"] = titl.Release; }
                     else { titlovirow["Release"] = "NaN"; }
 
+                    // BrojCD is an int column, so a missing CD count leaves the cell empty.
                     if (titl.CD != null)
                     { titlovirow["BrojCD"] = titl.CD; }
-                    else { titlovirow["BrojCD"] = "NaN"; }
+                    else { titlovirow["BrojCD"] = DBNull.Value; }
 
                     // Season and episode follow the title after a tab, for example "Lost\tSeason 1
                     // Episode 3". In this style year and CD have their own columns, so the title
@@ -651,8 +652,9 @@ namespace TitloviDownloader
                 }
                 catch (Exception ex)
                 {
+                    // Only the row that fails is left out; the others are still listed.
                     System.Windows.Forms.MessageBox.Show(ex.ToString());
-                    return;
+                    continue;
                 }
             }
 
@@ -746,8 +748,9 @@ namespace TitloviDownloader
                 }
                 catch (Exception ex)
                 {
+                    // Only the row that fails is left out; the others are still listed.
                     System.Windows.Forms.MessageBox.Show(ex.ToString());
-                    return;
+                    continue;
                 }
             }
 
@@ -809,7 +812,7 @@ namespace TitloviDownloader
             }
 
             // The URL must contain a '-'. Without one, LastIndexOf returns -1, Substring throws,
-            // and the caller shows the error and stops. Every digit after the last dash is kept:
+            // and the caller shows the error and leaves the row out. Every digit after the last dash is kept:
             // "abc-12345/" gives "-12345/", then "12345", which is appended to downloadLink.
             titlRed["DownloadBrowser"] = titl.URL;
             String str = titl.URL;
@@ -1214,8 +1217,9 @@ namespace TitloviDownloader
                 }
                 catch (Exception ex)
                 {
+                    // Only the row that fails is left out; the others are still listed.
                     System.Windows.Forms.MessageBox.Show(ex.ToString());
-                    return;
+                    continue;
                 }
             }
 

@@ -157,10 +157,12 @@ namespace TitloviDownloader
                 
                 rssRow["Subtitle"] = svalue[0];
                 rssRow["Year"] = svalue[1];
-                // A language not matched in FormatString leaves this path null, so the Uri
-                // constructor throws; through Dispatcher.Invoke that reaches the error handler in
-                // GetXmlRss.
-                rssRow["Language"] = new BitmapImage(new Uri(svalue[2], UriKind.RelativeOrAbsolute));
+                // A language not matched in FormatString leaves this path null, and the row is
+                // listed with no flag.
+                if (svalue[2] != null)
+                {
+                    rssRow["Language"] = new BitmapImage(new Uri(svalue[2], UriKind.RelativeOrAbsolute));
+                }
                 rssRow["Uploader"] = Item.Author;
                 rssRow["DownloadLink"] = Item.Link;
                 rssRow["UploadDate"] = Item.Date;

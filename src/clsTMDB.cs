@@ -67,8 +67,11 @@ namespace TitloviDownloader
             if ((_odabraniImdbId != imdbId) && (imdbId != ""))
             {
                 // The id is recorded before fetching, so after a failed fetch a repeat of the same
-                // id takes the cached branch below.
+                // id takes the cached branch below. The previous movie's posters and link are
+                // dropped first, so a failed fetch shows the placeholder.
                 _odabraniImdbId = imdbId;
+                URLpostera = null;
+                _tmdbMovieUrl = string.Empty;
                 try
                 {
                     getTmdbUrl(imdbId);
@@ -78,10 +81,9 @@ namespace TitloviDownloader
                     throw;
                 }
 
-                if (URLpostera != null)
+                if (URLpostera != null && URLpostera.Length > 0)
                 {
-                    if(URLpostera.Length > 0)
-                        _glavnaForma.Dispatcher.Invoke(new GetMoviePoster(loadImage));
+                    _glavnaForma.Dispatcher.Invoke(new GetMoviePoster(loadImage));
                 }
                 else
                 {
@@ -123,7 +125,7 @@ namespace TitloviDownloader
 
         /// <summary>
         /// Errors after the request is built are swallowed, leaving URLpostera as it was, possibly
-        /// null.
+        /// null, which TMDb sets before the fetch.
         /// </summary>
         private void getTmdbUrl(string imdbID)
         {

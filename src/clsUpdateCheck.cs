@@ -103,6 +103,12 @@ namespace TitloviDownloader
 
             if(!prvaKontrola)
             {
+                // With no update link there is nothing to check, and the key is not to blame.
+                if (xmlUrl.Equals("Undefined") || String.IsNullOrEmpty(xmlUrl))
+                {
+                    winMessageBox.Show("Update error", "No update link is set.", clsMessageBoxButtons.Close, clsMessageBoxImage.Error);
+                    return null;
+                }
                 winMessageBox.Show("Integrity error", "Public Key mismatch.", clsMessageBoxButtons.Close, clsMessageBoxImage.Error);
                 return null;
             }
@@ -125,12 +131,14 @@ namespace TitloviDownloader
                 //getting the file from the server
                 try
                 {
+                    // The notice is downloaded once; the version and URL are read from the same
+                    // document whose signature is checked below.
                     reader = new XmlTextReader(xmlUrl);
                     reader.DtdProcessing = DtdProcessing.Prohibit;
                     reader.Read();
-                    xmldoc.Load(xmlUrl);
+                    xmldoc.Load(reader);
 
-                    xelem = XElement.Load(reader);
+                    xelem = XElement.Load(new XmlNodeReader(xmldoc));
                 }
                 catch (Exception)
                 {

@@ -53,6 +53,9 @@ namespace TitloviDownloader
                     catch (Exception)
                     {
                         winMessageBox.Show("ActiveX Error", "ActiveX error, check details", "You have an unregistered flash activeX, you need to register your .OCX file (eg: Flash10e.ocx), or go to our forum to see detailed instructions on how to solve it.", clsMessageBoxButtons.OK, clsMessageBoxImage.Error);
+                        // As with the close button, another trailer can then be opened.
+                        MainWindow.GlavniWindow.btnTrailer.IsEnabled = true;
+                        MainWindow.GlavniWindow.TrailerRunning = false;
                         this.Close();
                     }
                 }
@@ -76,6 +79,8 @@ namespace TitloviDownloader
             catch (Exception)
             {
                 winMessageBox.Show("ActiveX Error", "ActiveX error, check details", "You have an unregistered flash activeX, you need to register your .OCX file (eg: Flash10e.ocx), the best way to do this is to open your IE and install flash plugin, or go to our forum to see detailed instructions on how to solve it.", clsMessageBoxButtons.OK, clsMessageBoxImage.Error);
+                MainWindow.GlavniWindow.btnTrailer.IsEnabled = true;
+                MainWindow.GlavniWindow.TrailerRunning = false;
                 this.Close();
             }
         }
@@ -88,6 +93,8 @@ namespace TitloviDownloader
             catch (Exception)
             {
                 winMessageBox.Show("ActiveX Error", "ActiveX error, check details", "You have an unregistered flash activeX, you need to register your .OCX file (eg: Flash10e.ocx), the best way to do this is to open your IE and install flash plugin, or go to our forum to see detailed instructions on how to solve it.", clsMessageBoxButtons.OK, clsMessageBoxImage.Error);
+                MainWindow.GlavniWindow.btnTrailer.IsEnabled = true;
+                MainWindow.GlavniWindow.TrailerRunning = false;
                 this.Close();
             }
         }

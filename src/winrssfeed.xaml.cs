@@ -175,29 +175,29 @@ namespace TitloviDownloader
 
                 string[] param = new string[2];
 
-                string inputValue = ((lstRSS.SelectedItem as System.Data.DataRowView).Row["DownloadLink"].ToString());
-                // Only the text from the last dash onward is searched, so digits earlier in the
-                // link are ignored.
-                int lastDash = inputValue.LastIndexOf('-');
-                string endWord = inputValue.Substring(lastDash);
-                param[0] = ExtractNumbers(endWord);
-                // The first element is the built download address and the second is the row's
-                // original link.
-                param[1] = (lstRSS.SelectedItem as System.Data.DataRowView).Row["DownloadLink"].ToString();
-
-                downloadTitla.Vrijednost = param[0];
-                
                 //ako thread nije null i ako je aktivan, nudimo obavijest da se pricheka zavrsetak
                 try
                 {
-                    // Only a thread still in the Running state blocks a new download, so one
-                    // download runs at a time.
-                    if (thrDownload != null && thrDownload.ThreadState == System.Threading.ThreadState.Running)
+                    string inputValue = ((lstRSS.SelectedItem as System.Data.DataRowView).Row["DownloadLink"].ToString());
+                    // Only the text from the last dash onward is searched, so digits earlier in the
+                    // link are ignored. A link with no dash is reported by the catch below.
+                    int lastDash = inputValue.LastIndexOf('-');
+                    string endWord = inputValue.Substring(lastDash);
+                    param[0] = ExtractNumbers(endWord);
+                    // The first element is the built download address and the second is the row's
+                    // original link.
+                    param[1] = (lstRSS.SelectedItem as System.Data.DataRowView).Row["DownloadLink"].ToString();
+
+                    // A thread that is still alive, also while it waits on the network, blocks a
+                    // new download, so one download runs at a time.
+                    if (thrDownload != null && thrDownload.IsAlive)
                     {
                         winMessageBox.Show("Download in progress", "A download is already running.\nPlease wait for its completion before starting a new one.", clsMessageBoxButtons.OK, clsMessageBoxImage.Information);
                     }
                     else
                     {
+                        // Set only here, so a press while busy leaves the running download's link.
+                        downloadTitla.Vrijednost = param[0];
                         thrDownload = new Thread(downloadTitla.GetSubInfo);
                         thrDownload.Start(param);
                     }

@@ -77,8 +77,7 @@ namespace TitloviDownloader.IMDB
             string imdbId = Id.ToString();
 
             // The selected id is recorded before the fetch, so if the fetch fails, a repeat
-            // request for the same id lands in the else-if branch and shows whatever _urlPostera
-            // still holds.
+            // request for the same id lands in the else-if branch and shows the placeholder.
             if(_odabraniImdbId != imdbId && imdbId != "")
             {
                 _odabraniImdbId = imdbId;
@@ -117,11 +116,11 @@ namespace TitloviDownloader.IMDB
                     }
                     catch (Exception)
                     {
+                        // The previous title's poster URL must not be shown for this one.
+                        _urlPostera = string.Empty;
                         _glavnaForma.Dispatcher.Invoke(new GetMoviePoster(nemaSlike), new object[] { });
                     }
                 }
-                // A failed fetch leaves _urlPostera as the previous poster's URL, so the check
-                // below can still load that older image after the placeholder was shown.
                 if(_urlPostera != string.Empty)
                 {
                     if(_urlPostera.Length > 0)
