@@ -124,8 +124,8 @@ namespace TitloviDownloader
         }
 
         /// <summary>
-        /// Errors after the request is built are swallowed, leaving URLpostera as it was, possibly
-        /// null, which TMDb sets before the fetch.
+        /// Errors after the request is built are swallowed, leaving URLpostera null, as TMDb clears
+        /// it before the fetch.
         /// </summary>
         private void getTmdbUrl(string imdbID)
         {
