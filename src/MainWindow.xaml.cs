@@ -566,7 +566,7 @@ namespace TitloviDownloader
         #endregion
 
         #region EventHandlers
-        private void txtBoy_KeyUp(object sender, KeyEventArgs e)
+        private void txtBox_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Return)
             {
@@ -599,9 +599,7 @@ namespace TitloviDownloader
         /// </summary>
         public void Storyboard(GridType type)
         {
-            var gridType = type;
-
-            switch (gridType)
+            switch (type)
             {
                 case GridType.PodnapisiGrid:
                     if (!btnPodnapisiKliknut)
@@ -880,17 +878,17 @@ namespace TitloviDownloader
         {
             try
             {
-                Thumb t = e.OriginalSource as Thumb;
-                GridViewColumnHeader header = t.TemplatedParent as GridViewColumnHeader;
-                SortableGridViewColumn s = header.Column as SortableGridViewColumn;
+                Thumb thumb = e.OriginalSource as Thumb;
+                GridViewColumnHeader header = thumb.TemplatedParent as GridViewColumnHeader;
+                SortableGridViewColumn stupac = header.Column as SortableGridViewColumn;
 
                 if (tabPodnapisi.IsSelected)
                 {
-                    gridSettings.SpremiSirinuStupaca(s.ColumnName, s.Width, GridType.PodnapisiGrid);
+                    gridSettings.SpremiSirinuStupaca(stupac.ColumnName, stupac.Width, GridType.PodnapisiGrid);
                 }
                 else if (tabTitlovi.IsSelected)
                 {
-                    gridSettings.SpremiSirinuStupaca(s.ColumnName, s.Width, GridType.TitloviGrid);
+                    gridSettings.SpremiSirinuStupaca(stupac.ColumnName, stupac.Width, GridType.TitloviGrid);
                 }
             }
             catch (Exception)
@@ -912,9 +910,9 @@ namespace TitloviDownloader
                     {
                         try
                         {
-                            SortableGridViewColumn s = dgvRezultati.Columns[i] as SortableGridViewColumn;
-                            s.ColumnIndex = i;
-                            gridSettings.SpremiRasporedStupaca(s.ColumnName, s.ColumnIndex, GridType.TitloviGrid);
+                            SortableGridViewColumn stupac = dgvRezultati.Columns[i] as SortableGridViewColumn;
+                            stupac.ColumnIndex = i;
+                            gridSettings.SpremiRasporedStupaca(stupac.ColumnName, stupac.ColumnIndex, GridType.TitloviGrid);
                         }
                         catch (Exception)
                         { }
@@ -926,13 +924,13 @@ namespace TitloviDownloader
                     // Here i advances only after a column is saved. A column that is not a
                     // SortableGridViewColumn therefore throws before the increment and takes no
                     // index. The Titlovi loop above uses the raw position instead.
-                    foreach (var z in dgvResultsPodnapisi.Columns)
+                    foreach (var kolona in dgvResultsPodnapisi.Columns)
                     {
                         try
                         {
-                            var podnapisi = (SortableGridViewColumn)z;
-                            podnapisi.ColumnIndex = i;
-                            gridSettings.SpremiRasporedStupaca(podnapisi.ColumnName, podnapisi.ColumnIndex, GridType.PodnapisiGrid);
+                            var stupac = (SortableGridViewColumn)kolona;
+                            stupac.ColumnIndex = i;
+                            gridSettings.SpremiRasporedStupaca(stupac.ColumnName, stupac.ColumnIndex, GridType.PodnapisiGrid);
                             i++;
                         }
                         catch (Exception)
