@@ -278,16 +278,16 @@ namespace TitloviDownloader
             {
                 doc.Load(configSetingsPath);
                 //Kolone
-                string ColumnLanuguage0Index = string.Empty;
-                string ColumnTitle1Index = string.Empty;
-                string ColumnYear2Index = string.Empty;
-                string ColumnUploader3Index = string.Empty;
-                string ColumnRelease4Index = string.Empty;
-                string ColumnBrojCD5Index = string.Empty;
-                string ColumnFPS6Index = string.Empty;
-                string ColumnRating7Index = string.Empty;
-                string ColumnUploadDate8Index = string.Empty;
-                string ColumnDownloadCount9Index = string.Empty;
+                string ColumnLanguageIndex = string.Empty;
+                string ColumnTitleIndex = string.Empty;
+                string ColumnYearIndex = string.Empty;
+                string ColumnUploaderIndex = string.Empty;
+                string ColumnReleaseIndex = string.Empty;
+                string ColumnBrojCDIndex = string.Empty;
+                string ColumnFPSIndex = string.Empty;
+                string ColumnRatingIndex = string.Empty;
+                string ColumnUploadDateIndex = string.Empty;
+                string ColumnDownloadCountIndex = string.Empty;
 
                 //Sirine kolona
                 string ColumnTitleWidth = string.Empty;
@@ -304,16 +304,16 @@ namespace TitloviDownloader
                 // If several ColumnsWindowClassic nodes exist, the values from the last one win.
                 foreach (XmlNode node in doc.SelectNodes("/Settings/ColumnsWindowClassic"))
                 {
-                    ColumnTitle1Index = node["ColumnTitle"].GetAttribute("Index");
-                    ColumnLanuguage0Index = node["ColumnLanguage"].GetAttribute("Index");
-                    ColumnYear2Index = node["ColumnYear"].GetAttribute("Index");
-                    ColumnUploader3Index = node["ColumnUploader"].GetAttribute("Index");
-                    ColumnRelease4Index = node["ColumnRelease"].GetAttribute("Index");
-                    ColumnBrojCD5Index = node["ColumnBrojCD"].GetAttribute("Index");
-                    ColumnFPS6Index = node["ColumnFPS"].GetAttribute("Index");
-                    ColumnRating7Index = node["ColumnRating"].GetAttribute("Index");
-                    ColumnUploadDate8Index = node["ColumnUploadDate"].GetAttribute("Index");
-                    ColumnDownloadCount9Index = node["ColumnDownloadCount"].GetAttribute("Index");
+                    ColumnTitleIndex = node["ColumnTitle"].GetAttribute("Index");
+                    ColumnLanguageIndex = node["ColumnLanguage"].GetAttribute("Index");
+                    ColumnYearIndex = node["ColumnYear"].GetAttribute("Index");
+                    ColumnUploaderIndex = node["ColumnUploader"].GetAttribute("Index");
+                    ColumnReleaseIndex = node["ColumnRelease"].GetAttribute("Index");
+                    ColumnBrojCDIndex = node["ColumnBrojCD"].GetAttribute("Index");
+                    ColumnFPSIndex = node["ColumnFPS"].GetAttribute("Index");
+                    ColumnRatingIndex = node["ColumnRating"].GetAttribute("Index");
+                    ColumnUploadDateIndex = node["ColumnUploadDate"].GetAttribute("Index");
+                    ColumnDownloadCountIndex = node["ColumnDownloadCount"].GetAttribute("Index");
 
                     ColumnTitleWidth = node["ColumnTitle"].GetAttribute("Width");
                     ColumnLanguageWidth = node["ColumnLanguage"].GetAttribute("Width");
@@ -328,34 +328,34 @@ namespace TitloviDownloader
                 }
 
                 orderOfResult[0] = "ColumnUploader";
-                orderForSort[0] = ColumnUploader3Index;
+                orderForSort[0] = ColumnUploaderIndex;
 
                 orderOfResult[1] = "ColumnTitle";
-                orderForSort[1] = ColumnTitle1Index;
+                orderForSort[1] = ColumnTitleIndex;
 
                 orderOfResult[2] = "ColumnLanguage";
-                orderForSort[2] = ColumnLanuguage0Index;
+                orderForSort[2] = ColumnLanguageIndex;
 
                 orderOfResult[3] = "ColumnFPS";
-                orderForSort[3] = ColumnFPS6Index;
+                orderForSort[3] = ColumnFPSIndex;
 
                 orderOfResult[4] = "ColumnUploadDate";
-                orderForSort[4] = ColumnUploadDate8Index;
+                orderForSort[4] = ColumnUploadDateIndex;
 
                 orderOfResult[5] = "ColumnDownloadCount";
-                orderForSort[5] = ColumnDownloadCount9Index;
+                orderForSort[5] = ColumnDownloadCountIndex;
 
                 orderOfResult[6] = "ColumnRating";
-                orderForSort[6] = ColumnRating7Index;
+                orderForSort[6] = ColumnRatingIndex;
 
                 orderOfResult[7] = "ColumnRelease";
-                orderForSort[7] = ColumnRelease4Index;
+                orderForSort[7] = ColumnReleaseIndex;
 
                 orderOfResult[8] = "ColumnBrojCD";
-                orderForSort[8] = ColumnBrojCD5Index;
+                orderForSort[8] = ColumnBrojCDIndex;
 
                 orderOfResult[9] = "ColumnYear";
-                orderForSort[9] = ColumnYear2Index;
+                orderForSort[9] = ColumnYearIndex;
 
                 //Sortitaj po zadnjem spremljenom rasporedu
                 Array.Sort(orderForSort, orderOfResult);
@@ -693,12 +693,12 @@ namespace TitloviDownloader
 
                     // Only the first urls element is used. Its url both opens in the browser and
                     // supplies the numeric id for the direct link.
-                    XElement rssData = itemStories.Descendants("urls").First();
+                    XElement rssUrls = itemStories.Descendants("urls").First();
 
-                    row["DownloadBrowser"] = rssData.Element("url").Value;
+                    row["DownloadBrowser"] = rssUrls.Element("url").Value;
 
                     // Dijela koji ispravlja i (po potrebi) stvara novi link za download prevedenih titlova
-                    String vrijednost = rssData.Element("url").Value;
+                    String vrijednost = rssUrls.Element("url").Value;
                     string sve = "";
 
                     // Ispravljanje linka za download
@@ -720,9 +720,9 @@ namespace TitloviDownloader
                     row["Download"] = gotoviLink;
 
                     // Dohvacanje ocjene i prema njoj stvaranje potrebne slike u DataTable
-                    XElement rssData1 = itemStories.Descendants("rating").Last();
+                    XElement rssRating = itemStories.Descendants("rating").Last();
 
-                    if (Double.Parse(rssData1.Element("score").Value) == 0)
+                    if (Double.Parse(rssRating.Element("score").Value) == 0)
                     {
                         row["Ocjena"] = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + @"\Slike\zvjezdice0.png", UriKind.RelativeOrAbsolute));
                     }
@@ -730,27 +730,27 @@ namespace TitloviDownloader
                     // Scores are bucketed to the nearest star. For example, 2.7 falls in the 2.5
                     // to 3.5 range and shows zvjezdice3. A score outside 0 to 5 matches no range
                     // and leaves Ocjena empty.
-                    if (Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) > 0 && Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 1.5)
+                    if (Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) > 0 && Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 1.5)
                     {
                         row["Ocjena"] = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + @"\Slike\zvjezdice1.png", UriKind.RelativeOrAbsolute));
                     }
 
-                    if (Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 1.5 && Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 2.5)
+                    if (Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 1.5 && Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 2.5)
                     {
                         row["Ocjena"] = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + @"\Slike\zvjezdice2.png", UriKind.RelativeOrAbsolute));
                     }
 
-                    if (Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 2.5 && Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 3.5)
+                    if (Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 2.5 && Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 3.5)
                     {
                         row["Ocjena"] = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + @"\Slike\zvjezdice3.png", UriKind.RelativeOrAbsolute));
                     }
 
-                    if (Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 3.5 && Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 4.5)
+                    if (Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 3.5 && Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) < 4.5)
                     {
                         row["Ocjena"] = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + @"\Slike\zvjezdice4.png", UriKind.RelativeOrAbsolute));
                     }
 
-                    if (Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 4.5 && Double.Parse(rssData1.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) <= 5)
+                    if (Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) >= 4.5 && Double.Parse(rssRating.Element("score").Value, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.NumberFormatInfo.InvariantInfo) <= 5)
                     {
                         row["Ocjena"] = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + @"\Slike\zvjezdice5.png", UriKind.RelativeOrAbsolute));
                     }
@@ -787,20 +787,20 @@ namespace TitloviDownloader
                     // Dodavanje season-e i epizode
                     if (itemStories.Element("TVShow") != null)
                     {
-                        XElement rssTV = itemStories.Descendants("TVShow").First();
+                        XElement rssTVPrvi = itemStories.Descendants("TVShow").First();
                         // The season is taken from the first TVShow element and the episode from
                         // the last. A season without an episode is labelled as the whole season.
-                        XElement rssTV2 = itemStories.Descendants("TVShow").Last();
+                        XElement rssTVZadnji = itemStories.Descendants("TVShow").Last();
 
 
-                        if (rssTV.Element("season") != null && rssTV2.Element("episode") != null)
+                        if (rssTVPrvi.Element("season") != null && rssTVZadnji.Element("episode") != null)
                         {
-                            row["Naziv"] = itemStories.Element("title").Value + "\tSeason " + rssTV.Element("season").Value + " Episode " + rssTV2.Element("episode").Value;
+                            row["Naziv"] = itemStories.Element("title").Value + "\tSeason " + rssTVPrvi.Element("season").Value + " Episode " + rssTVZadnji.Element("episode").Value;
                         }
 
-                        else if (rssTV.Element("season") != null && rssTV2.Element("episode") == null)
+                        else if (rssTVPrvi.Element("season") != null && rssTVZadnji.Element("episode") == null)
                         {
-                            row["Naziv"] = itemStories.Element("title").Value + "\tSeason " + rssTV.Element("season").Value + " All Season Episodes";
+                            row["Naziv"] = itemStories.Element("title").Value + "\tSeason " + rssTVPrvi.Element("season").Value + " All Season Episodes";
                         }
 
                         else
@@ -1111,9 +1111,9 @@ namespace TitloviDownloader
 
             private void btnPostavke_Click(object sender, RoutedEventArgs e)
             {
-                Settings settings1 = new Settings();
-                settings1.Owner = this;
-                settings1.ShowDialog();
+                Settings settings = new Settings();
+                settings.Owner = this;
+                settings.ShowDialog();
             }
 
             private void Poster_Clicked(object sender, MouseEventArgs e)
