@@ -190,7 +190,7 @@ namespace TitloviDownloader
             string indeksBrojaCDClassic = postavke.ColumnsWindowClassic.ColumnBrojCD.Index;
             string indeksFPSClassic = postavke.ColumnsWindowClassic.ColumnFPS.Index;
             string indeksOcjeneClassic = postavke.ColumnsWindowClassic.ColumnRating.Index;
-            string indeksBrojaObjavljivanjaClassic = postavke.ColumnsWindowClassic.ColumnUploadDate.Index;
+            string indeksDatumaObjaveClassic = postavke.ColumnsWindowClassic.ColumnUploadDate.Index;
             string indeksBrojaDownloadaClassic = postavke.ColumnsWindowClassic.ColumnDownloadCount.Index;
 
             //Širina
@@ -202,7 +202,7 @@ namespace TitloviDownloader
             string sirinaBrojaCDClassic = postavke.ColumnsWindowClassic.ColumnBrojCD.Width;
             string sirinaFPSClassic = postavke.ColumnsWindowClassic.ColumnFPS.Width;
             string sirinaOcjeneClassic = postavke.ColumnsWindowClassic.ColumnRating.Width;
-            string sirinaBrojaObjavljivanjaClassic = postavke.ColumnsWindowClassic.ColumnUploadDate.Width;
+            string sirinaDatumaObjaveClassic = postavke.ColumnsWindowClassic.ColumnUploadDate.Width;
             string sirinaBrojaDownloadaClassic = postavke.ColumnsWindowClassic.ColumnDownloadCount.Width;
 
             stupcici[0] = "ColumnUploader";
@@ -214,7 +214,7 @@ namespace TitloviDownloader
             stupcici[3] = "ColumnFPS";
             indeksi[3] = indeksFPSClassic;
             stupcici[4] = "ColumnUploadDate";
-            indeksi[4] = indeksBrojaObjavljivanjaClassic;
+            indeksi[4] = indeksDatumaObjaveClassic;
             stupcici[5] = "ColumnDownloadCount";
             indeksi[5] = indeksBrojaDownloadaClassic;
             stupcici[6] = "ColumnRating";
@@ -276,7 +276,7 @@ namespace TitloviDownloader
                     #region UploadDate
 
                     case "ColumnUploadDate":
-                        dodavanjeStupacaClassic(stupcici[j], sirinaBrojaObjavljivanjaClassic, "UploadDate", j);
+                        dodavanjeStupacaClassic(stupcici[j], sirinaDatumaObjaveClassic, "UploadDate", j);
                         break;
 
                     #endregion UploadDate
@@ -329,7 +329,7 @@ namespace TitloviDownloader
             string indeksUploaderaWeb = postavke.ColumnsWindowWeb.ColumnUploader.Index;
             string indeksFPSWeb = postavke.ColumnsWindowWeb.ColumnFPS.Index;
             string indeksOcjeneWeb = postavke.ColumnsWindowWeb.ColumnRating.Index;
-            string indeksBrojaObjavljivanjaWeb = postavke.ColumnsWindowWeb.ColumnUploadDate.Index;
+            string indeksDatumaObjaveWeb = postavke.ColumnsWindowWeb.ColumnUploadDate.Index;
             string indeksBrojaDownloadaWeb = postavke.ColumnsWindowWeb.ColumnDownloadCount.Index;
 
             //Širina
@@ -338,7 +338,7 @@ namespace TitloviDownloader
             string sirinaUploaderaWeb = postavke.ColumnsWindowWeb.ColumnUploader.Width;
             string sirinaFPSWeb = postavke.ColumnsWindowWeb.ColumnFPS.Width;
             string sirinaOcjeneWeb = postavke.ColumnsWindowWeb.ColumnRating.Width;
-            string sirinaBrojaObjavljivanjaWeb = postavke.ColumnsWindowWeb.ColumnUploadDate.Width;
+            string sirinaDatumaObjaveWeb = postavke.ColumnsWindowWeb.ColumnUploadDate.Width;
             string sirinaBrojaDownloadaWeb = postavke.ColumnsWindowWeb.ColumnDownloadCount.Width;
 
             stupcici[0] = "ColumnUploader";
@@ -350,7 +350,7 @@ namespace TitloviDownloader
             stupcici[3] = "ColumnFPS";
             indeksi[3] = indeksFPSWeb;
             stupcici[4] = "ColumnUploadDate";
-            indeksi[4] = indeksBrojaObjavljivanjaWeb;
+            indeksi[4] = indeksDatumaObjaveWeb;
             stupcici[5] = "ColumnDownloadCount";
             indeksi[5] = indeksBrojaDownloadaWeb;
             stupcici[6] = "ColumnRating";
@@ -394,7 +394,7 @@ namespace TitloviDownloader
                     #endregion FPSColumn
                     #region UploadDate
                     case "ColumnUploadDate":
-                        dodavanjeStupacaWeb(stupcici[j], sirinaBrojaObjavljivanjaWeb, "UploadDate", j);
+                        dodavanjeStupacaWeb(stupcici[j], sirinaDatumaObjaveWeb, "UploadDate", j);
                         break;
 
                     #endregion UploadDate
@@ -678,8 +678,7 @@ namespace TitloviDownloader
         /// <param name="resultNumber">Number of results shown in the results label</param>
         public void rezultatiUpitaWeb(Collection<clsSub> _subtitles, string resultNumber)
         {
-            string titl = String.Empty; string godina = String.Empty; string brojCD = String.Empty; string imdbId = String.Empty;
-            string moviehash = String.Empty;
+            string godina = String.Empty; string brojCD = String.Empty;
 
             DataTable titlovi = new DataTable();
             // There is no Godina or BrojCD column here, because year and CD are folded into the
@@ -696,53 +695,52 @@ namespace TitloviDownloader
             titlovi.Columns.Add(new DataColumn("BrojDownloada", typeof(int)));
             titlovi.Columns.Add(new DataColumn("imdbId", typeof(string)));
 
-            string resultCount = resultNumber;
-            _glavnaForma.lblBrojRezultata.Content = resultCount;
+            _glavnaForma.lblBrojRezultata.Content = resultNumber;
 
-            foreach (clsSub titlovi1 in _subtitles)
+            foreach (clsSub titl in _subtitles)
             {
                 try
                 {
                     DataRow titlovirow = titlovi.NewRow();
-                    titlovirow = PopulateCommonFields(titlovi1, titlovirow, downloadLink);
+                    titlovirow = PopulateCommonFields(titl, titlovirow, downloadLink);
 
                     // godina and brojCD are set on every pass before they are read, so a value
                     // from the previous subtitle never reaches the next title.
-                    if (titlovi1.Year != null)
-                    { godina = titlovi1.Year; }
+                    if (titl.Year != null)
+                    { godina = titl.Year; }
                     else { godina = "NaN"; }
 
                     // The release text is prefixed with the localized ColumnRelease text and ": ",
                     // because the web grid has no Release column of its own.
-                    if (titlovi1.Release != null)
-                    { titlovirow["Release"] = resursi.GetString("ColumnRelease") + ": " + titlovi1.Release; }
+                    if (titl.Release != null)
+                    { titlovirow["Release"] = resursi.GetString("ColumnRelease") + ": " + titl.Release; }
                     else { titlovirow["Release"] = resursi.GetString("ColumnRelease") + ": " + "NaN"; }
 
-                    if (titlovi1.CD != null)
-                    { brojCD = titlovi1.CD; }
+                    if (titl.CD != null)
+                    { brojCD = titl.CD; }
                     else { brojCD = "NaN"; }
 
                     // Example: Title "Lost", Year "2004", CD "1", Season "1", Episode "3" gives
                     // "LOST (2004) 1 CD", a line break, then "Season 1 Episode 3". Without a
                     // season the title ends in "1 CD". With a season but no episode the CD count
                     // is left out.
-                    if (titlovi1.Season != null)
+                    if (titl.Season != null)
                     {
-                        if (titlovi1.Season != null && titlovi1.Episode != null)
+                        if (titl.Season != null && titl.Episode != null)
                         {
-                            titlovirow["Naziv"] = titlovi1.Title.ToUpper() + " " + "(" + godina + ") " + brojCD + " CD" + "\n" + "Season " + titlovi1.Season + " "
-                                                 + "Episode " + titlovi1.Episode;
+                            titlovirow["Naziv"] = titl.Title.ToUpper() + " " + "(" + godina + ") " + brojCD + " CD" + "\n" + "Season " + titl.Season + " "
+                                                 + "Episode " + titl.Episode;
                         }
-                        else if (titlovi1.Season != null && titlovi1.Episode == null)
+                        else if (titl.Season != null && titl.Episode == null)
                         {
-                            titlovirow["Naziv"] = titlovi1.Title.ToUpper() + " " + "(" + godina + ") " + "\n" + "Season " + titlovi1.Season + " "
+                            titlovirow["Naziv"] = titl.Title.ToUpper() + " " + "(" + godina + ") " + "\n" + "Season " + titl.Season + " "
                                                 + "All Season Episodes";
                         }
-                        else { titlovirow["Naziv"] = titlovi1.Title.ToUpper() + " " + "(" + godina + ") "; }
+                        else { titlovirow["Naziv"] = titl.Title.ToUpper() + " " + "(" + godina + ") "; }
                     }
                     else
                     {
-                        titlovirow["Naziv"] = titlovi1.Title.ToUpper() + " " + "(" + godina + ") " + brojCD + " CD";
+                        titlovirow["Naziv"] = titl.Title.ToUpper() + " " + "(" + godina + ") " + brojCD + " CD";
                     }
                     titlovi.Rows.Add(titlovirow);
                 }
@@ -758,7 +756,6 @@ namespace TitloviDownloader
             dv.Sort = "UploadDate DESC";
             _glavnaForma.lstView.ItemsSource = dv;
 
-            titlovi.Dispose();
             titlovi.Dispose();
             GC.Collect();
         }
@@ -889,7 +886,7 @@ namespace TitloviDownloader
             string indeksUploaderaPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnUploader.Index;
             string indeksFPSPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnFPS.Index;
             string indeksOcjenePodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnRating.Index;
-            string indeksBrojaObjavljivanjaPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnUploadDate.Index;
+            string indeksDatumaObjavePodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnUploadDate.Index;
             string indeksBrojaDownloadaPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnDownloadCount.Index;
 
             //Širina
@@ -898,7 +895,7 @@ namespace TitloviDownloader
             string sirinaUploaderaPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnUploader.Width;
             string sirinaFPSPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnFPS.Width;
             string sirinaOcjenePodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnRating.Width;
-            string sirinaBrojaObjavljivanjaPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnUploadDate.Width;
+            string sirinaDatumaObjavePodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnUploadDate.Width;
             string sirinaBrojaDownloadaPodnapisi = xmlPostavke.Postavke.ColumnsPodnapisi.ColumnDownloadCount.Width;
 
             stupcici[0] = "ColumnUploader";
@@ -910,7 +907,7 @@ namespace TitloviDownloader
             stupcici[3] = "ColumnFPS";
             indeksi[3] = indeksFPSPodnapisi;
             stupcici[4] = "ColumnUploadDate";
-            indeksi[4] = indeksBrojaObjavljivanjaPodnapisi;
+            indeksi[4] = indeksDatumaObjavePodnapisi;
             stupcici[5] = "ColumnRating";
             indeksi[5] = indeksOcjenePodnapisi;
             stupcici[6] = "ColumnDownloadCount";
@@ -954,7 +951,7 @@ namespace TitloviDownloader
                     #endregion FPSColumn
                     #region UploadDate
                     case "ColumnUploadDate":
-                        dodavanjeStupacaPodnapisiGrid(stupcici[j], sirinaBrojaObjavljivanjaPodnapisi, "UploadDate", j);
+                        dodavanjeStupacaPodnapisiGrid(stupcici[j], sirinaDatumaObjavePodnapisi, "UploadDate", j);
                         break;
 
                     #endregion UploadDate
@@ -1037,10 +1034,8 @@ namespace TitloviDownloader
 
         public void RezultatiUpitaPodnapisi(Collection<clsSub> _subtitles, string resultNumber)
         {
-            var titl = string.Empty;
             var godina = string.Empty;
             var brojCD = string.Empty;
-            var moviehash = string.Empty;
 
             // MovieId and DownloadBrowser feed the hidden columns added in PopulatePodnapisiGrid.
             // Each flag column holds an image or null.
@@ -1227,7 +1222,6 @@ namespace TitloviDownloader
             dv.Sort = "UploadDate DESC";
             _glavnaForma.lstViewPodnapisi.ItemsSource = dv;
 
-            titlovi.Dispose();
             titlovi.Dispose();
             GC.Collect();
         }
