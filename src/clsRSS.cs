@@ -190,21 +190,21 @@ namespace TitloviDownloader
             item = item.Replace("\n", "");
 
             // LastIndexOf is used, so hyphens inside the film name stay in the name.
-            int start__kraj = item.LastIndexOf('-');
+            int zadnjaCrtica = item.LastIndexOf('-');
 
             // The minus one also drops the space before the hyphen; the same applies to the space
             // before the parenthesis below.
-            string x  = item.Substring(0, start__kraj - 1);
+            string naziv = item.Substring(0, zadnjaCrtica - 1);
 
-            int index = x.LastIndexOf('(');
+            int index = naziv.LastIndexOf('(');
             // Takes exactly four characters after the last opening parenthesis.
-            string year = x.Substring(index + 1, 4);
-            x = x.Substring(0, index - 1);
+            string year = naziv.Substring(index + 1, 4);
+            naziv = naziv.Substring(0, index - 1);
 
-            stringRes[0] = x;
+            stringRes[0] = naziv;
             stringRes[1] = year;
 
-            string sub = item.Substring(start__kraj + 1);
+            string sub = item.Substring(zadnjaCrtica + 1);
             sub = sub.Trim();
             switch (sub)
             {
@@ -249,55 +249,49 @@ namespace TitloviDownloader
         private void PopulateGrid()
         {
             SortableGridViewColumn nCol;
-            String sValue;
             nCol = new SortableGridViewColumn();
-            sValue = "Subtitle";
             nCol.ColumnName = "Subtitle";
-            nCol.Header = sValue;
+            nCol.Header = "Subtitle";
             nCol.ColumnIndex = 0;
             nCol.DisplayMemberBinding = new Binding("Subtitle");
-            nCol.Width = double.Parse("150");
+            nCol.Width = 150;
             nCol.SortPropertyName = "Subtitle";
             _winRssFeed.dgvRSS.Columns.Add(nCol);
 
             nCol = new SortableGridViewColumn();
-            sValue = "Year";
             nCol.ColumnName = "Year";
-            nCol.Header = sValue;
+            nCol.Header = "Year";
             nCol.ColumnIndex = 1;
             nCol.DisplayMemberBinding = new Binding("Year");
-            nCol.Width = double.Parse("50");
+            nCol.Width = 50;
             nCol.SortPropertyName = "Year";
             _winRssFeed.dgvRSS.Columns.Add(nCol);
 
             nCol = new SortableGridViewColumn();
-            sValue = "Language";
             nCol.ColumnName = "Language";
-            nCol.Header = sValue;
+            nCol.Header = "Language";
             nCol.ColumnIndex = 2;
             // FindResource throws if the window has no IDCellTemplate resource.
             nCol.CellTemplate = _winRssFeed.FindResource("IDCellTemplate") as DataTemplate;
-            nCol.Width = double.Parse("70");
+            nCol.Width = 70;
             nCol.SortPropertyName = "Language";
             _winRssFeed.dgvRSS.Columns.Add(nCol);
 
             nCol = new SortableGridViewColumn();
-            sValue = "Uploader";
             nCol.ColumnName = "Uploader";
-            nCol.Header = sValue;
+            nCol.Header = "Uploader";
             nCol.ColumnIndex = 3;
             nCol.DisplayMemberBinding = new Binding("Uploader");
-            nCol.Width = double.Parse("100");
+            nCol.Width = 100;
             nCol.SortPropertyName = "Uploader";
             _winRssFeed.dgvRSS.Columns.Add(nCol);
             
             nCol = new SortableGridViewColumn();
-            sValue = "Upload date";
             nCol.ColumnName = "Upload date";
-            nCol.Header = sValue;
+            nCol.Header = "Upload date";
             nCol.ColumnIndex = 4;
             nCol.DisplayMemberBinding = new Binding("UploadDate");
-            nCol.Width = double.Parse("120");
+            nCol.Width = 120;
             nCol.SortPropertyName = "UploadDate";
             _winRssFeed.dgvRSS.Columns.Add(nCol);
 
