@@ -182,9 +182,9 @@ namespace TitloviDownloader.IMDB
                 _posterImage.EndInit();
                 _glavnaForma.myImage.Source = _posterImage;
             }
-            catch (Exception exception2)
+            catch (Exception exception)
             {
-                System.Windows.Forms.MessageBox.Show(exception2.ToString());
+                System.Windows.Forms.MessageBox.Show(exception.ToString());
                 _glavnaForma.myImage.Source = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\Slike\\NoImage.jpg"));
             }
         }
@@ -204,9 +204,9 @@ namespace TitloviDownloader.IMDB
                        
             HtmlNode node = doc.DocumentNode.SelectSingleNode("//td[@id=\"img_primary\"]");
             
-            HtmlNode node1 = node.SelectSingleNode(".//img");
+            HtmlNode img = node.SelectSingleNode(".//img");
             
-            _urlPostera = node1.Attributes["src"].Value;
+            _urlPostera = img.Attributes["src"].Value;
         }
 
         /// <summary>
@@ -228,20 +228,20 @@ namespace TitloviDownloader.IMDB
             HtmlAgilityPack.HtmlDocument doc = web.Load(url);
 
             HtmlNode node = doc.DocumentNode.SelectSingleNode("//td[@id=\"overview-bottom\"]");
-            HtmlNode node1 = node.SelectSingleNode(".//a");
+            HtmlNode link = node.SelectSingleNode(".//a");
             // Stored in a field because the parameterless overload rebuilds the player URL from
             // the last value scraped here.
-            _imdbTrailerUrl = node1.Attributes["href"].Value;
+            _imdbTrailerUrl = link.Attributes["href"].Value;
                                                    
             node = doc.DocumentNode.SelectSingleNode("//h1[@class=\"header\"]");
-            node1 = node.SelectSingleNode(".//a");
+            link = node.SelectSingleNode(".//a");
             // The title is the header's first text node; Trim removes only CR and LF, not spaces.
             title = node.FirstChild.InnerText;
 
             char[] charsToTrim = Environment.NewLine.ToCharArray();
             
             title = title.Trim(charsToTrim);
-            year = node1.InnerText;
+            year = link.InnerText;
             
             clsImdbTrailers returnObj = new clsImdbTrailers();
             returnObj.ImdbId = imdbId;
@@ -310,10 +310,10 @@ namespace TitloviDownloader.IMDB
             parsedString = null;
             foreach (string item in parsedStringArray)
             {
-                bool isList = false;
+                bool inQuotes = false;
                 int i = 0;
-                string resultString = string.Empty;
-                string resultString1 = string.Empty;
+                string name = string.Empty;
+                string value = string.Empty;
 
                 // The quote counter i counts the quotes seen so far. Characters after the 1st
                 // quote go into the name and those after the 3rd quote into the value. For
@@ -322,46 +322,46 @@ namespace TitloviDownloader.IMDB
                 {
                     if (c.Equals('"'))
                     {
-                        isList = !isList;
+                        inQuotes = !inQuotes;
                         i++;
                     }
-                    if (isList && !c.Equals('"') && i > 0 && i < 2)
+                    if (inQuotes && !c.Equals('"') && i > 0 && i < 2)
                     {
-                        resultString += c;
+                        name += c;
                     }
-                    else if(isList && !c.Equals('"') && i > 2 && i < 4)
+                    else if(inQuotes && !c.Equals('"') && i > 2 && i < 4)
                     {
-                        resultString1 += c;
+                        value += c;
                     }
                 }
                 
                 // Names not listed here are dropped; fields that never show up stay null and are
                 // concatenated as empty strings.
-                switch(resultString)
+                switch(name)
                 {
                     case "file":
-                        flash.File = resultString1;
+                        flash.File = value;
                         break;
                     case "id":
-                        flash.Id = resultString1;
+                        flash.Id = value;
                         break;
                     case "recommendations":
-                        flash.Recommendations = resultString1;
+                        flash.Recommendations = value;
                         break;
                     case "image":
-                        flash.Image = resultString1;
+                        flash.Image = value;
                         break;
                     case "frontcolor":
-                        flash.Frontcolor = resultString1;
+                        flash.Frontcolor = value;
                         break;
                     case "lightcolor":
-                        flash.Lightcolor = resultString1;
+                        flash.Lightcolor = value;
                         break;
                     case "backcolor":
-                        flash.Backcolor = resultString1;
+                        flash.Backcolor = value;
                         break;
                     case "callback":
-                        flash.Callback = resultString1;
+                        flash.Callback = value;
                         break;                  
                 }
             }
