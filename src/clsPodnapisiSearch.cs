@@ -144,9 +144,9 @@ namespace TitloviDownloader
                 {
                     GetXml();
                 }
-                catch (Exception exception1)
+                catch (Exception exception)
                 {
-                    _glavnaForma.Dispatcher.Invoke(new ShowMessages(PrikaziPoruku), new object[] { exception1.ToString() });
+                    _glavnaForma.Dispatcher.Invoke(new ShowMessages(PrikaziPoruku), new object[] { exception.ToString() });
                 }
                 _glavnaForma.Dispatcher.Invoke(new Results(QueryResults), new object[] { _subtitles, _results.ToString() });
             }
@@ -188,9 +188,9 @@ namespace TitloviDownloader
                     currentPage = currentPage + 1;
                     using(XmlReader otherPage = XmlReader.Create(_url + "&page=" + currentPage))
                     {
-                        XmlDocument xmlDoc1 = new XmlDocument();
-                        xmlDoc1.Load(otherPage);
-                        ParseItems(xmlDoc1);
+                        XmlDocument xmlDocOtherPage = new XmlDocument();
+                        xmlDocOtherPage.Load(otherPage);
+                        ParseItems(xmlDocOtherPage);
                     }
                 }
             }
@@ -202,7 +202,7 @@ namespace TitloviDownloader
         /// </summary>
         private void ParseItems(XmlDocument xmlDoc)
         {
-            int Results = 0;
+            int brojNovih = 0;
             XmlNodeList xmlNodeList = xmlDoc.SelectNodes("results/subtitle");
             
             foreach (XmlNode xmlNode in xmlNodeList)
@@ -270,10 +270,10 @@ namespace TitloviDownloader
                     
                     sub.Downloads = clsPodnapisiScrape.ParseDocElements(xmlNode, "downloads");
                     _subtitles.Add(sub);
-                    Results = Results + 1;
+                    brojNovih = brojNovih + 1;
                 }
             }
-            _results = _results + Results;
+            _results = _results + brojNovih;
         }
 
         private void PretragaUTijeku()

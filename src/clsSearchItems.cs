@@ -56,8 +56,6 @@ namespace TitloviDownloader
 
             _lista = new List<clsUpitiPretrage>();
 
-            XmlDocument xmlSearchItems = new XmlDocument();
-
             XmlTextReader textReader = new XmlTextReader(path);
 
             // Every text node becomes one entry, whatever element holds it. The do-while tests the
@@ -89,16 +87,16 @@ namespace TitloviDownloader
             // query is appended without any check.
             if(_lista != null)
             {
-                bool flag = false;
+                bool postoji = false;
                 foreach(clsUpitiPretrage upiti in _lista)
                 {
                     if(upiti.searchItem.Equals(searchQuery))
                     {
-                        flag = true;
+                        postoji = true;
                         break;
                     }
                 }
-                if(flag == false)
+                if(postoji == false)
                 {
                     dodajNoviZapis(searchQuery);
                     return;
