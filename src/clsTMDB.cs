@@ -219,16 +219,16 @@ namespace TitloviDownloader
 
         private void loadImage()
         {
-            int miindex;
+            int odabraniPoster;
 
             Random rnd = new Random();
             // Next(0, n) yields 0 to n-1, so 3 covers give index 0, 1 or 2.
-            miindex = rnd.Next(0, brojPostera);
+            odabraniPoster = rnd.Next(0, brojPostera);
 
             try
             {
                 _glavnaForma.myImage.Source = null;
-                string value = URLpostera[miindex];
+                string value = URLpostera[odabraniPoster];
                 _posterImage = new BitmapImage();
                 // OnLoad reads the whole image at load time rather than on demand.
                 _posterImage.CacheOption = BitmapCacheOption.OnLoad;
