@@ -106,7 +106,6 @@ namespace TitloviDownloader
             String folder = xmlPostavke.DefaultDownloadFolder;
             String jezikSucelja = xmlPostavke.InterfaceLanguage;
             String tipTraganja = xmlPostavke.DefaultSearchLanguage;
-            String defaultStil = xmlPostavke.Style;
             stil = xmlPostavke.Style;
             String kontrolaVerzije = xmlPostavke.CheckForUpdate;
 

@@ -126,7 +126,7 @@ namespace TitloviDownloader
 
             postavke.ColumnsWindowClassic.ColumnDownloadCount.Index = "9";
             postavke.ColumnsWindowClassic.ColumnDownloadCount.Width = "150";
-            #region row 2
+            #region ColumnsWindowWeb
             postavke.ColumnsWindowWeb.ColumnTitle.Index = "0";
             postavke.ColumnsWindowWeb.ColumnTitle.Width = "300";
 
@@ -148,7 +148,7 @@ namespace TitloviDownloader
             postavke.ColumnsWindowWeb.ColumnDownloadCount.Index = "6";
             postavke.ColumnsWindowWeb.ColumnDownloadCount.Width = "150";
             #endregion
-            #region row 3
+            #region ColumnsPodnapisi
             postavke.ColumnsPodnapisi.ColumnTitle.Index = "0";
             postavke.ColumnsPodnapisi.ColumnTitle.Width = "300";
 
