@@ -3,7 +3,6 @@ namespace TitloviDownloader
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Forms.Integration;
     using System.Windows.Input;
     using TitloviDownloader.IMDB;
 
@@ -114,9 +113,8 @@ namespace TitloviDownloader
         #region Window Dragging Click
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            WindowsFormsHost w = wfh;
             // The hosted ActiveX control is created explicitly once the window has loaded.
-            AxShockwaveFlashObjects.AxShockwaveFlash ax = w.Child as AxShockwaveFlashObjects.AxShockwaveFlash;
+            AxShockwaveFlashObjects.AxShockwaveFlash ax = wfh.Child as AxShockwaveFlashObjects.AxShockwaveFlash;
             ax.BeginInit();
             ax.CreateControl();
         }
