@@ -79,10 +79,10 @@ namespace TitloviDownloader
             // example, a 60-character name shows characters 0-39 and 53-59.
             if (fileName.Length > 50)
             {
-                string N1 = fileName.Substring(0, 40);
-                string N2 = fileName.Substring(fileName.Length - 7);
+                string pocetak = fileName.Substring(0, 40);
+                string kraj = fileName.Substring(fileName.Length - 7);
 
-                lblFileName.Content = N1 + "..." + N2;
+                lblFileName.Content = pocetak + "..." + kraj;
             }
             else
             {
