@@ -61,9 +61,9 @@ namespace TitloviDownloader
 
         private void onLoad()
         {
-            string pathSourec = xmlPostavke.DefaultDownloadFolder;
-            if (pathSourec != "")
-                path = pathSourec;
+            string pathSource = xmlPostavke.DefaultDownloadFolder;
+            if (pathSource != "")
+                path = pathSource;
             else
                 path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         }
@@ -193,44 +193,44 @@ namespace TitloviDownloader
             using (WebClient Client = new WebClient())
             {
                 WebHeaderCollection header = null;
-                HttpWebResponse httpWebResponse2 = null;
-                HttpWebResponse httpWebResponse3 = null;
-                System.IO.Stream s_HTT_RESPONS = null;
+                HttpWebResponse firstResponse = null;
+                HttpWebResponse secondResponse = null;
+                System.IO.Stream responseStream = null;
                 MemoryStream ms = null;
                 string uri_potvrdjen = null;
                 try
                 {
-                    HttpWebRequest httpWebRequest2 = (HttpWebRequest)WebRequest.Create(url);
-                    httpWebResponse2 = (HttpWebResponse)httpWebRequest2.GetResponse();
-                    uri_potvrdjen = httpWebResponse2.ResponseUri.ToString();
+                    HttpWebRequest firstRequest = (HttpWebRequest)WebRequest.Create(url);
+                    firstResponse = (HttpWebResponse)firstRequest.GetResponse();
+                    uri_potvrdjen = firstResponse.ResponseUri.ToString();
 
-                    HttpWebRequest httpWebRequest3 = (HttpWebRequest)WebRequest.Create(httpWebResponse2.ResponseUri);
+                    HttpWebRequest secondRequest = (HttpWebRequest)WebRequest.Create(firstResponse.ResponseUri);
                     // Closed before the second request, so downloads from one host do not use up
                     // its connections.
-                    httpWebResponse2.Close();
-                    httpWebResponse3 = (HttpWebResponse)httpWebRequest3.GetResponse();
+                    firstResponse.Close();
+                    secondResponse = (HttpWebResponse)secondRequest.GetResponse();
 
-                    long TotalBytes = httpWebResponse3.ContentLength;
+                    long TotalBytes = secondResponse.ContentLength;
 
-                    s_HTT_RESPONS = httpWebResponse3.GetResponseStream();
-                    header = httpWebResponse3.Headers;
+                    responseStream = secondResponse.GetResponseStream();
+                    header = secondResponse.Headers;
 
 
                     this.Dispatcher.Invoke(new UpdateFileNames(setFileName), header, uri_potvrdjen, brojFilea);
 
 
-                    byte[] barr = new byte[1024];
+                    byte[] buffer = new byte[1024];
 
                     ms = new MemoryStream();
 
                     while (true)
                     {
-                        int bytesRead = s_HTT_RESPONS.Read(barr, 0, barr.Length);
+                        int bytesRead = responseStream.Read(buffer, 0, buffer.Length);
 
                         if (bytesRead == 0)
                             break;
 
-                        ms.Write(barr, 0, bytesRead);
+                        ms.Write(buffer, 0, bytesRead);
 
                         this.Dispatcher.Invoke(new UpdateProgessCallback(this.UpdateProgress), ms.Length, TotalBytes, brojFilea);
 
@@ -254,9 +254,9 @@ namespace TitloviDownloader
                 {
                     try
                     {
-                        if (httpWebResponse3 != null) httpWebResponse3.Close();
-                        if (httpWebResponse2 != null) httpWebResponse2.Close();
-                        if (s_HTT_RESPONS != null) s_HTT_RESPONS.Close();
+                        if (secondResponse != null) secondResponse.Close();
+                        if (firstResponse != null) firstResponse.Close();
+                        if (responseStream != null) responseStream.Close();
                         if (ms != null) ms.Close();
                         if (preuzeto) saveFile(uri_potvrdjen,DownloadedData);                                     
                     }
@@ -356,7 +356,7 @@ namespace TitloviDownloader
             fileName = Path.GetFileName(fileName.Substring(39));
 
             int pos = fileName.LastIndexOf('.');
-            string exstension = pos >= 0 ? fileName.Substring(pos) : string.Empty;
+            string extension = pos >= 0 ? fileName.Substring(pos) : string.Empty;
 
             switch (brojFilea)
             {
@@ -364,8 +364,8 @@ namespace TitloviDownloader
                     lblFileName_File_1.Content = fileName;
                     try
                     {
-                        string ext_1 = Extension_GetExePath(exstension);
-                        imgIcon_File_1.Source = dohvatiIkonu(ext_1);
+                        string exePath = Extension_GetExePath(extension);
+                        imgIcon_File_1.Source = dohvatiIkonu(exePath);
                     }
                     catch (Exception)
                     {
@@ -376,8 +376,8 @@ namespace TitloviDownloader
                     lblFileName_File_2.Content = fileName;
                     try
                     {
-                        string ext_2 = Extension_GetExePath(exstension);
-                        imgIcon_File_2.Source = dohvatiIkonu(ext_2);
+                        string exePath = Extension_GetExePath(extension);
+                        imgIcon_File_2.Source = dohvatiIkonu(exePath);
                     }
                     catch (Exception)
                     {
@@ -388,8 +388,8 @@ namespace TitloviDownloader
                     lblFileName_File_3.Content = fileName;
                     try
                     {
-                        string ext_3 = Extension_GetExePath(exstension);
-                        imgIcon_File_3.Source = dohvatiIkonu(ext_3);
+                        string exePath = Extension_GetExePath(extension);
+                        imgIcon_File_3.Source = dohvatiIkonu(exePath);
                     }
                     catch (Exception)
                     {
@@ -400,8 +400,8 @@ namespace TitloviDownloader
                     lblFileName_File_4.Content = fileName;
                     try
                     {
-                        string ext_4 = Extension_GetExePath(exstension);
-                        imgIcon_File_4.Source = dohvatiIkonu(ext_4);
+                        string exePath = Extension_GetExePath(extension);
+                        imgIcon_File_4.Source = dohvatiIkonu(exePath);
                     }
                     catch (Exception)
                     {
@@ -412,8 +412,8 @@ namespace TitloviDownloader
                     lblFileName_File_5.Content = fileName;
                     try
                     {
-                        string ext_5 = Extension_GetExePath(exstension);
-                        imgIcon_File_5.Source = dohvatiIkonu(ext_5);
+                        string exePath = Extension_GetExePath(extension);
+                        imgIcon_File_5.Source = dohvatiIkonu(exePath);
                     }
                     catch (Exception)
                     {
@@ -436,10 +436,10 @@ namespace TitloviDownloader
             if (key == null) { return string.Empty; }
 
             // AcroExch.Document.7
-            string key1 = key.GetValue("").ToString();
+            string progId = key.GetValue("").ToString();
             // Each key is closed as soon as the next one is open.
             key.Close();
-            RegistryKey key2 = Registry.ClassesRoot.OpenSubKey(key1);
+            RegistryKey key2 = Registry.ClassesRoot.OpenSubKey(progId);
             if (key2 == null) { return string.Empty; }
 
             RegistryKey key3 = key2.OpenSubKey("shell");
