@@ -484,11 +484,11 @@ namespace TitloviDownloader
 
         private void PodnapisiDownload()
         {
-            int settedSize = lstViewPodnapisi.SelectedItems.Count;
+            int selectedCount = lstViewPodnapisi.SelectedItems.Count;
 
             // The lists use SelectionMode="Single", so the count is 0 or 1. With nothing selected,
             // the click does nothing.
-            if (settedSize == 1)
+            if (selectedCount == 1)
             {
                 lblProgress1.Content = "Download Starting";
                 string browserLink = (lstViewPodnapisi.SelectedItem as DataRowView).Row["DownloadBrowser"].ToString();
@@ -529,11 +529,11 @@ namespace TitloviDownloader
 
         private void TitloviDownload()
         {
-            int settedSize = lstView.SelectedItems.Count;
+            int selectedCount = lstView.SelectedItems.Count;
 
             // Titlovi rows carry the direct link in "Download", so no scraping is needed, unlike
             // the Podnapisi path.
-            if (settedSize == 1)
+            if (selectedCount == 1)
             {
                 vrijednost[0] = (lstView.SelectedItem as DataRowView).Row["Download"].ToString();
                 vrijednost[1] = (lstView.SelectedItem as DataRowView).Row["DownloadBrowser"].ToString();
@@ -706,9 +706,9 @@ namespace TitloviDownloader
             bool trailerFound = false;
             // This local array shadows the vrijednost field: [0] URL, [1] title, [2] year.
             String[] vrijednost = new string[3];
-            int settedSize = lstView.SelectedItems.Count;
+            int selectedCount = lstView.SelectedItems.Count;
 
-            if (settedSize == 1)
+            if (selectedCount == 1)
             {
                 string imdbId = (lstView.SelectedItem as DataRowView).Row["imdbId"].ToString();
 
