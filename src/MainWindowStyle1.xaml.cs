@@ -955,7 +955,6 @@ namespace TitloviDownloader
                     web = webOdgovor.GetResponseStream();
 
                     byte[] buffer = new byte[1024];
-                    int totalLength = (int)webOdgovor.ContentLength;
 
 
                     memoryStream = new MemoryStream();
